@@ -78,7 +78,7 @@ namespace JALDERA
         /// </summary>
         private int _pollRate;
 
-        private readonly ushort _currentLevel;
+        private ushort _currentLevel;
 
         /// <summary>
         /// Payload given to the level timer, so that UpdateLevel receives the id, level and
@@ -183,6 +183,7 @@ namespace JALDERA
         public void SetPower(string id, ushort state, ushort transition)
         {
             _log.Notice("Setting Power for {0} to {1}", id, state);
+            _currentLevel = (ushort)(state == 1 ? 100 : 0);
 
             if (_localControl)
             {
@@ -225,6 +226,7 @@ namespace JALDERA
         {
             if (_currentLevel == level) return;
             _log.Debug("Level changed from {0} to {1}", _currentLevel, level);
+            _currentLevel = level;
 
             levelData _values = new levelData
             {

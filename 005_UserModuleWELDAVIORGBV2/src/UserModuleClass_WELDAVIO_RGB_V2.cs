@@ -333,7 +333,7 @@ namespace UserModule_WELDAVIO_RGB_V2
             __context__.SourceCodeLine = 159;
             Trace ( "LOAD ON: {0}", ID ) ; 
             __context__.SourceCodeLine = 160;
-            DEV . SetPower ( ID  .ToString(), (ushort)( 1 ), (uint)( TRANSITIONTIME )) ; 
+            DEV . SetPower ( ID  .ToString(), (ushort)( 1 ), (ushort)( TRANSITIONTIME )) ; 
             __context__.SourceCodeLine = 161;
             FEEDBACKON ( __context__ ) ; 
             
@@ -367,7 +367,7 @@ object LOADOFF_OnPush_1 ( Object __EventInfo__ )
             __context__.SourceCodeLine = 172;
             Trace ( "LOAD OFF: {0}", ID ) ; 
             __context__.SourceCodeLine = 173;
-            DEV . SetPower ( ID  .ToString(), (ushort)( 0 ), (uint)( TRANSITIONTIME )) ; 
+            DEV . SetPower ( ID  .ToString(), (ushort)( 0 ), (ushort)( TRANSITIONTIME )) ; 
             __context__.SourceCodeLine = 174;
             FEEDBACKOFF ( __context__ ) ; 
             
@@ -391,7 +391,7 @@ object DIMUP_OnPush_2 ( Object __EventInfo__ )
         {
             SplusExecutionContext __context__ = SplusThreadStartCode(__EventInfo__);
             __context__.SourceCodeLine = 179;
-            DEV . DimUp ( ID  .ToString(), (uint)( TRANSITIONTIME )) ; 
+            DEV . DimUp ( ID  .ToString(), (ushort)( TRANSITIONTIME )) ; 
             
             
         }
@@ -412,7 +412,7 @@ object DIMDOWN_OnPush_3 ( Object __EventInfo__ )
         {
             SplusExecutionContext __context__ = SplusThreadStartCode(__EventInfo__);
             __context__.SourceCodeLine = 184;
-            DEV . DimDown ( ID  .ToString(), (uint)( TRANSITIONTIME )) ; 
+            DEV . DimDown ( ID  .ToString(), (ushort)( TRANSITIONTIME )) ; 
             
             
         }
@@ -496,7 +496,7 @@ object LEVEL_OnChange_6 ( Object __EventInfo__ )
                 } 
             
             __context__.SourceCodeLine = 211;
-            DEV . SetLevel ( ID  .ToString(), (ushort)( LEVEL  .UshortValue ), (uint)( TRANSITIONTIME )) ; 
+            DEV . SetLevel ( ID  .ToString(), (ushort)( LEVEL  .UshortValue ), (ushort)( TRANSITIONTIME )) ; 
             __context__.SourceCodeLine = 212;
             LEVEL_FB  .Value = (ushort) ( LEVEL  .UshortValue ) ; 
             __context__.SourceCodeLine = 213;
@@ -655,7 +655,7 @@ object RED_OnChange_9 ( Object __EventInfo__ )
                 } 
             
             __context__.SourceCodeLine = 273;
-            DEV . SetColor ( ID  .ToString(), "red", (uint)( TRANSITIONTIME ), (ushort)( RED  .UshortValue )) ; 
+            DEV . SetColor ( ID  .ToString(), "red", (ushort)( TRANSITIONTIME ), (ushort)( RED  .UshortValue )) ; 
             
             
         }
@@ -685,7 +685,7 @@ object GREEN_OnChange_10 ( Object __EventInfo__ )
                 } 
             
             __context__.SourceCodeLine = 283;
-            DEV . SetColor ( ID  .ToString(), "green", (uint)( TRANSITIONTIME ), (ushort)( GREEN  .UshortValue )) ; 
+            DEV . SetColor ( ID  .ToString(), "green", (ushort)( TRANSITIONTIME ), (ushort)( GREEN  .UshortValue )) ; 
             
             
         }
@@ -715,7 +715,7 @@ object BLUE_OnChange_11 ( Object __EventInfo__ )
                 } 
             
             __context__.SourceCodeLine = 293;
-            DEV . SetColor ( ID  .ToString(), "blue", (uint)( TRANSITIONTIME ), (ushort)( BLUE  .UshortValue )) ; 
+            DEV . SetColor ( ID  .ToString(), "blue", (ushort)( TRANSITIONTIME ), (ushort)( BLUE  .UshortValue )) ; 
             
             
         }
