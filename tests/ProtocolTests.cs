@@ -157,8 +157,7 @@ namespace Tests
             _device.SetColor(Lounge, "red", 0, 10);
             _device.SetColor(Lounge, "green", 0, 20);
             _device.SetColor(Lounge, "blue", 0, 30);
-            var rgb = _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.Red == 10 && e.Green == 20 && e.Blue == 30);
-            Assert.Equal(1, rgb.On);
+            _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.Red == 10 && e.Green == 20 && e.Blue == 30);
             Assert.Single(_home.Console.ToString().Substring(log).Split('\n'), line => line.StartsWith("Home: command") && line.Contains(Lounge));
 
             // A channel left out keeps the light's last reported value.
@@ -166,11 +165,14 @@ namespace Tests
             _device.SetColor(Lounge, "red", 0, 99);
             _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.Red == 99 && e.Green == 20 && e.Blue == 30);
 
+            // A temperature command keeps the light's reported on state: off here.
             mark = _home.Mark();
+            _device.SetPower(Lounge, 0, 0);
+            _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.On == 0);
             _device.SetTemperature(Lounge, 3000);
             var white = _home.WaitFor<TemperatureLedEventArgs>(mark, e => e.ID == Lounge);
             Assert.Equal(3000, white.Temperature);
-            Assert.Equal(1, white.On);
+            Assert.Equal(0, white.On);
         }
 
         [Fact]

@@ -43,8 +43,8 @@ namespace JALDERA
         private CTimer _authTimer;
 
         /// <summary>
-        /// Last led settings each colour light reported, by device id; a colour channel that a
-        /// command leaves null keeps its value from here.
+        /// Last led settings each colour light reported, with on and intensity also from the last
+        /// query, by device id; a colour command takes what it leaves null from here.
         /// </summary>
         private readonly Dictionary<string, LedSettings> _rgbStates = new Dictionary<string, LedSettings>();
 
@@ -196,6 +196,12 @@ namespace JALDERA
 
             var on = (bool?)state["on"] ?? false;
             var brightness = (int?)state["brightness"] ?? 0;
+            lock (_rgbStates)
+            {
+                if (!_rgbStates.ContainsKey(id)) _rgbStates[id] = new LedSettings();
+                _rgbStates[id].On = on;
+                _rgbStates[id].Intensity = brightness;
+            }
             QueryUpdate?.Invoke(this, new QueryEventArgs(id, (ushort)(on ? brightness : 0)));
         }
 
@@ -291,14 +297,14 @@ namespace JALDERA
         }
 
         /// <summary>
-        /// A colour or temperature command turns the light on, at its last reported intensity, or
-        /// full when it has reported none.
+        /// A colour or temperature command keeps the light's last known on state and intensity;
+        /// a light with none known is turned on full.
         /// </summary>
         private void SendLocalRGB(string id, LedSettings led)
         {
             var last = LastReport(id);
-            led.On = true;
-            led.Intensity = last != null && last.Intensity > 0 ? last.Intensity : 100;
+            led.On = last?.On ?? true;
+            led.Intensity = last?.Intensity ?? 100;
 
             var command = new LocalRGBLedControlJson { Led = led, Timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
             command.DevicesList.Add(new LedDeviceInfo { Mac = id });

@@ -78,7 +78,7 @@ namespace JALDERA
         /// </summary>
         private int _pollRate;
 
-        private ushort _currentLevel;
+        private ushort? _currentLevel;
 
         /// <summary>
         /// Payload given to the level timer, so that UpdateLevel receives the id, level and
@@ -202,11 +202,13 @@ namespace JALDERA
         /// </summary>
         public void DimUp (string id, ushort transition){
             _log.Notice ("DIM_UP: id: {0}, transition: {1}", id, transition);
+            _currentLevel = null;
             _protocol.ExecuteLocalLedCommand(id, "up", transition);
         }
         
         public void DimDown (string id, ushort transition){
             _log.Notice ("DIM_DOWN: id: {0}, transition: {1}", id, transition);
+            _currentLevel = null;
             _protocol.ExecuteLocalLedCommand(id, "down", transition);
         }
         
