@@ -8,7 +8,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using Example;
 using Home;
 using JALDERA;
 using Newtonsoft.Json.Linq;
@@ -32,15 +35,40 @@ namespace Tests
         public HomeServer Home { get; }
         public WeldaVioDevice Device { get; } = new WeldaVioDevice();
         public string Storage { get; } = Path.Combine(Path.GetTempPath(), "jaldera-tests-" + Guid.NewGuid().ToString("N"));
-        public StringWriter Console { get; } = new StringWriter();
+        private readonly StringWriter _console = new StringWriter();
+        private readonly TextWriter _output;
 
         private readonly List<object> _events = new List<object>();
+        private Host _program;
+
+        /// <summary>
+        /// The example's program, started and enabled once for the run: its modules stay subscribed
+        /// to the library's static events. Its gateway is ready a second after the start.
+        /// </summary>
+        public Host Program
+        {
+            get
+            {
+                if (_program != null) return _program;
+                _program = new Host(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "program.txt")), System.Console.WriteLine);
+                _program.Start();
+                Thread.Sleep(1500);
+
+                // The first sync makes each load wait up to 20 s before its first query.
+                KeepGrantedToken();
+                var mark = Mark();
+                _program.Input("gateway ENABLE 1");
+                WaitFor<AuthEventArgs>(mark, a => a.status == 2, 120);
+                return _program;
+            }
+        }
 
         public HomeFixture()
         {
             Environment.SetEnvironmentVariable("JALDERA_CLOUD_URL", "http://127.0.0.1:" + Port);
             Environment.SetEnvironmentVariable("CRESTRON_STORAGE_DIR", Storage);
-            System.Console.SetOut(TextWriter.Synchronized(Console));
+            _output = TextWriter.Synchronized(_console);
+            System.Console.SetOut(_output);
 
             // A sign-in lives 3 s and is polled every second, so the expiry is seen quickly.
             Home = new HomeServer(Path.Combine(AppContext.BaseDirectory, "home.json"), Port, 3, 1);
@@ -56,6 +84,19 @@ namespace Tests
             WeldaVioDevice.TemperatureLedEvent += Record;
         }
 
+        /// <summary>
+        /// Disables the example's gateway, if it runs, so that only the test's own protocol hears
+        /// the devices' reports.
+        /// </summary>
+        public void DisableProgram()
+        {
+            if (_program == null || _program.Value("gateway", "ENABLED") != "1") return;
+            var mark = Mark();
+            _program.Input("gateway ENABLE 0");
+            WaitFor<LocalReadyEventArgs>(mark, r => r.Ready == 0);
+            Thread.Sleep(200);
+        }
+
         private void Record(object args)
         {
             lock (_events)
@@ -63,6 +104,12 @@ namespace Tests
                 _events.Add(args);
                 Monitor.PulseAll(_events);
             }
+        }
+
+        /// <summary>All that the run printed so far: the library's log, traces, stubs/Home's lines.</summary>
+        public string Log()
+        {
+            lock (_output) return _console.ToString();
         }
 
         /// <summary>Where the events recorded from now on start.</summary>
@@ -109,6 +156,18 @@ namespace Tests
                 http.GetStringAsync((string)code["verification_uri_complete"]).Wait();
                 var token = JObject.Parse(Post(http, cloud + "/oauth/token", "{\"device_code\":\"" + code["device_code"] + "\"}"));
                 new PersistData(new Log(false, false)).Save("token", (string)token["access_token"]);
+            }
+        }
+
+        /// <summary>Sends a datagram to a multicast group on the loopback interface, as a device would.</summary>
+        public static void SendDatagram(string group, string text)
+        {
+            using (var udp = new UdpClient())
+            {
+                udp.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, System.Net.IPAddress.Loopback.GetAddressBytes());
+                udp.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, 0);
+                var bytes = Encoding.UTF8.GetBytes(text);
+                udp.Send(bytes, bytes.Length, group, 1234);
             }
         }
 

@@ -4,8 +4,6 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
 using JALDERA;
 using Xunit;
 using static Tests.HomeFixture;
@@ -31,6 +29,7 @@ namespace Tests
 
         private void Start()
         {
+            _home.DisableProgram();
             _device.Inititialize(100, 0, 1);
         }
 
@@ -153,12 +152,12 @@ namespace Tests
             Start();
 
             var mark = _home.Mark();
-            var log = _home.Console.ToString().Length;
+            var log = _home.Log().Length;
             _device.SetColor(Lounge, "red", 0, 10);
             _device.SetColor(Lounge, "green", 0, 20);
             _device.SetColor(Lounge, "blue", 0, 30);
             _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.Red == 10 && e.Green == 20 && e.Blue == 30);
-            Assert.Single(_home.Console.ToString().Substring(log).Split('\n'), line => line.StartsWith("Home: command") && line.Contains(Lounge));
+            Assert.Single(_home.Log().Substring(log).Split('\n'), line => line.StartsWith("Home: command") && line.Contains(Lounge));
 
             // A channel left out keeps the light's last reported value.
             mark = _home.Mark();
@@ -198,19 +197,13 @@ namespace Tests
             _home.ClearToken();
             Start();
 
-            using (var udp = new UdpClient())
-            {
-                udp.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, System.Net.IPAddress.Loopback.GetAddressBytes());
-                udp.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, 0);
-                var junk = Encoding.UTF8.GetBytes("not a report");
-                udp.Send(junk, junk.Length, "224.3.156.191", 1234);
-            }
+            SendDatagram("224.3.156.191", "not a report");
 
             var mark = _home.Mark();
             _home.Home.SetMotion(HallPir, false);
             _home.Home.SetMotion(HallPir, true);
             _home.WaitFor<PirEventArgs>(mark, p => p.ID == HallPir && p.On == 1);
-            Assert.Contains("LOCAL_RX", _home.Console.ToString());
+            Assert.Contains("LOCAL_RX", _home.Log());
         }
     }
 }

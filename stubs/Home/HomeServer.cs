@@ -335,17 +335,22 @@ namespace Home
                     if (dim == "up" || dim == "down")
                     {
                         var step = dim == "up" ? RampStep : -RampStep;
-                        device.Ramp = new Timer(_ => RampStepOf(device, step), null, RampMs, RampMs);
+                        Timer ramp = null;
+                        ramp = new Timer(_ => RampStepOf(device, step, ramp), null, Timeout.Infinite, Timeout.Infinite);
+                        device.Ramp = ramp;
+                        ramp.Change(RampMs, RampMs);
                     }
                 }
             }
             Report(device);
         }
 
-        private void RampStepOf(HomeDevice device, int step)
+        /// <summary>A step of a ramp that has since been stopped or replaced does nothing.</summary>
+        private void RampStepOf(HomeDevice device, int step, Timer ramp)
         {
             lock (device)
             {
+                if (device.Ramp != ramp) return;
                 device.intensity = Math.Clamp(device.intensity + step, 0, 100);
                 device.on = device.intensity > 0;
                 if (device.intensity == 0 || device.intensity == 100)
