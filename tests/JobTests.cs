@@ -167,6 +167,10 @@ namespace Tests
             Until(() => !_home.Home.Devices[Hall].on, "Hall off");
             Until("hall", "LOADOFF_FB", "1");
             Assert.Equal("0", Value("hall", "LEVEL_FB"));
+
+            // The same level again, after the light went off, reaches it.
+            Input("hall LEVEL 60");
+            Until(() => _home.Home.Devices[Hall].on && _home.Home.Devices[Hall].intensity == 60, "Hall at 60 again");
         }
 
         [Fact]
@@ -247,8 +251,14 @@ namespace Tests
             Thread.Sleep(600);
             Assert.Equal(stopped, lounge.intensity);
             Assert.True(stopped < 100);
+            Input("lounge LEVEL 0");
+            Until(() => !lounge.on, "Lounge off after the ramp");
 
-            lock (lounge) lounge.intensity = 55;
+            lock (lounge)
+            {
+                lounge.on = true;
+                lounge.intensity = 55;
+            }
             Push("lounge", "QUERY");
             Until("lounge", "LEVEL_FB", "55");
         }

@@ -73,6 +73,25 @@ namespace Tests
         }
 
         [Fact]
+        public void SignInWithTheCloudUnreachableFails()
+        {
+            _home.ClearToken();
+            Environment.SetEnvironmentVariable("JALDERA_CLOUD_URL", "http://127.0.0.1:1");
+            try
+            {
+                var mark = _home.Mark();
+                Start();
+                _device.StartAuth();
+                _home.WaitFor<AuthEventArgs>(mark, a => a.status == 3);
+                Assert.DoesNotContain(_home.Since<AuthEventArgs>(mark), a => a.status == 1);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("JALDERA_CLOUD_URL", "http://127.0.0.1:" + Port);
+            }
+        }
+
+        [Fact]
         public void InitSyncsWithAKeptTokenAndFailsWithARefusedOne()
         {
             _home.ClearToken();

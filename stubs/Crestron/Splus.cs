@@ -126,11 +126,12 @@ namespace Crestron.Logos.SplusObjects
         }
     }
 
-    public class DigitalOutput : SplusIO
+    /// <summary>An output holding a number: it keeps its value and reports each change.</summary>
+    public abstract class UShortOutput : SplusIO
     {
         private ushort _value;
 
-        public DigitalOutput(uint index, SplusObject owner) : base(index, owner) { }
+        protected UShortOutput(uint index, SplusObject owner) : base(index, owner) { }
 
         public ushort Value
         {
@@ -144,22 +145,14 @@ namespace Crestron.Logos.SplusObjects
         }
     }
 
-    public class AnalogOutput : SplusIO
+    public class DigitalOutput : UShortOutput
     {
-        private ushort _value;
+        public DigitalOutput(uint index, SplusObject owner) : base(index, owner) { }
+    }
 
+    public class AnalogOutput : UShortOutput
+    {
         public AnalogOutput(uint index, SplusObject owner) : base(index, owner) { }
-
-        public ushort Value
-        {
-            get { return _value; }
-            set
-            {
-                var changed = _value != value;
-                _value = value;
-                if (changed) Owner.RaiseOutputChange(this, value);
-            }
-        }
     }
 
     public class StringOutput : SplusIO
