@@ -46,7 +46,7 @@ namespace JALDERA
         /// Last led settings each colour light reported, with on and intensity also from the last
         /// query, by device id; a colour command takes what it leaves null from here.
         /// </summary>
-        private readonly Dictionary<string, LedSettings> _rgbStates = new Dictionary<string, LedSettings>();
+        private readonly Dictionary<string, LedSettings> _lastStates = new Dictionary<string, LedSettings>();
 
         public DeviceProtocol(Log log, DeviceTransport transport, bool localControl)
         {
@@ -196,11 +196,11 @@ namespace JALDERA
 
             var on = (bool?)state["on"] ?? false;
             var brightness = (int?)state["brightness"] ?? 0;
-            lock (_rgbStates)
+            lock (_lastStates)
             {
-                if (!_rgbStates.ContainsKey(id)) _rgbStates[id] = new LedSettings();
-                _rgbStates[id].On = on;
-                _rgbStates[id].Intensity = brightness;
+                if (!_lastStates.ContainsKey(id)) _lastStates[id] = new LedSettings();
+                _lastStates[id].On = on;
+                _lastStates[id].Intensity = brightness;
             }
             QueryUpdate?.Invoke(this, new QueryEventArgs(id, (ushort)(on ? brightness : 0)));
         }
@@ -302,7 +302,7 @@ namespace JALDERA
         /// </summary>
         private void SendLocalRGB(string id, LedSettings led)
         {
-            var last = LastReport(id);
+            var last = LastState(id);
             led.On = last?.On ?? true;
             led.Intensity = last?.Intensity ?? 100;
 
@@ -321,7 +321,7 @@ namespace JALDERA
         /// </summary>
         private List<int> Color(string id, ushort? red, ushort? green, ushort? blue)
         {
-            var color = LastReport(id)?.Color;
+            var color = LastState(id)?.Color;
             return new List<int>
             {
                 red ?? (color != null && color.Count > 0 ? color[0] : 0),
@@ -330,10 +330,10 @@ namespace JALDERA
             };
         }
 
-        private LedSettings LastReport(string id)
+        private LedSettings LastState(string id)
         {
             LedSettings last;
-            lock (_rgbStates) _rgbStates.TryGetValue(id, out last);
+            lock (_lastStates) _lastStates.TryGetValue(id, out last);
             return last;
         }
 
@@ -366,7 +366,7 @@ namespace JALDERA
                 if (id != null && led != null)
                 {
                     var settings = led.ToObject<LedSettings>();
-                    lock (_rgbStates) _rgbStates[id] = settings;
+                    lock (_lastStates) _lastStates[id] = settings;
                     if (settings.Mode == "temperature")
                     {
                         TemperatureLedUpdate?.Invoke(new TemperatureLedEventArgs(id, settings));
