@@ -112,6 +112,12 @@ namespace Tests
             lock (_output) return _console.ToString();
         }
 
+        /// <summary>How many local commands for a device stubs/Home received since a point in the log.</summary>
+        public int Commands(int logMark, string id)
+        {
+            return Log().Substring(logMark).Split('\n').Count(l => l.StartsWith("Home: command") && l.Contains(id));
+        }
+
         /// <summary>Where the events recorded from now on start.</summary>
         public int Mark()
         {

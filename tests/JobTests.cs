@@ -58,11 +58,6 @@ namespace Tests
             Until(() => Value(instance, signal) == value, instance + " " + signal + " = " + value, seconds);
         }
 
-        private int Commands(int logMark, string id)
-        {
-            return _home.Log().Substring(logMark).Split('\n').Count(l => l.StartsWith("Home: command") && l.Contains(id));
-        }
-
         /// <summary>
         /// Enables the gateway anew with a kept sign-in, and waits until the sync has reached every
         /// module (the first time, each load waits up to 20 s before its first query).
@@ -277,7 +272,7 @@ namespace Tests
             Assert.Equal("1", Value("lounge", "RGB_MODE"));
             Assert.Equal("0", Value("lounge", "TEMPERATURE_MODE"));
             Assert.Equal(new[] { 11, 22, 33 }, _home.Home.Devices[Lounge].color);
-            Assert.Equal(1, Commands(log, Lounge));
+            Assert.Equal(1, _home.Commands(log, Lounge));
         }
 
         [Fact]
@@ -293,7 +288,7 @@ namespace Tests
             var log = _home.Log().Length;
             Input("lounge COLOR_TEMPERATURE 9000");
             Thread.Sleep(500);
-            Assert.Equal(0, Commands(log, Lounge));
+            Assert.Equal(0, _home.Commands(log, Lounge));
             Assert.Equal("3500", Value("lounge", "COLOR_TEMPERATURE_FB"));
         }
 

@@ -176,7 +176,7 @@ namespace Tests
             _device.SetColor(Lounge, "green", 0, 20);
             _device.SetColor(Lounge, "blue", 0, 30);
             _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.Red == 10 && e.Green == 20 && e.Blue == 30);
-            Assert.Single(_home.Log().Substring(log).Split('\n'), line => line.StartsWith("Home: command") && line.Contains(Lounge));
+            Assert.Equal(1, _home.Commands(log, Lounge));
 
             // A channel left out keeps the light's last reported value.
             mark = _home.Mark();
