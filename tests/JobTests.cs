@@ -166,6 +166,7 @@ namespace Tests
             // The same level again, after the light went off, reaches it.
             Input("hall LEVEL 60");
             Until(() => _home.Home.Devices[Hall].on && _home.Home.Devices[Hall].intensity == 60, "Hall at 60 again");
+            Until("hall", "LOADON_FB", "1");
         }
 
         [Fact]

@@ -345,13 +345,15 @@ object LEVEL_OnChange_5 ( Object __EventInfo__ )
             } 
         
         __context__.SourceCodeLine = 212;
-        // Only LEVEL_FB and LASTLEVEL are updated; the on/off digital feedback keeps whatever
-        // state it had until a query or LED event arrives.
+        // LEVEL_FB and LASTLEVEL take the level and the feedback shows on, as for LOADON, since
+        // the device's report of the same level is dropped as unchanged.
         DEV . SetLevel ( ID  .ToString() , (ushort)( LEVEL .UshortValue ), (ushort)( TRANSITIONTIME ) ) ; 
         __context__.SourceCodeLine = 213;
         LEVEL_FB.Value = (ushort) ( LEVEL .UshortValue ) ; 
         __context__.SourceCodeLine = 214;
         LASTLEVEL = (ushort) ( LEVEL .UshortValue ) ; 
+        __context__.SourceCodeLine = 215;
+        FEEDBACKON ( __context__ ) ; 
         
         
     }
