@@ -97,7 +97,17 @@ namespace Tests
             _home.ClearToken();
             _home.KeepGrantedToken();
             var mark = _home.Mark();
-            Start();
+            // Nicknames are optional: a device without one syncs with an empty nickname.
+            _home.Home.Devices[Hall].nickname = null;
+            try
+            {
+                Start();
+            }
+            finally
+            {
+                _home.Home.Devices[Hall].nickname = "Hall ceiling";
+            }
+            Assert.Equal("", _home.WaitFor<SyncEventArgs>(mark, s => s.ID == Hall).Nickname);
             Assert.Equal("Hall wall", _home.WaitFor<SyncEventArgs>(mark, s => s.ID == HallWall).Nickname);
             _home.WaitFor<AuthEventArgs>(mark, a => a.status == 2);
             _device.Disable();
@@ -125,18 +135,25 @@ namespace Tests
         {
             _home.ClearToken();
             _home.KeepGrantedToken();
+            // Started again after a stop, the library raises each report once.
+            Start();
+            _device.Disable();
             Start();
 
-            var mark = _home.Mark();
+            var on = _home.Mark();
             _device.SetPower(Hall, 1, 0);
-            _home.WaitFor<LedEventArgs>(mark, e => e.ID == Hall && e.On == 1 && e.Level == 100);
+            _home.WaitFor<LedEventArgs>(on, e => e.ID == Hall && e.On == 1 && e.Level == 100);
 
-            mark = _home.Mark();
+            // Another light's level within the 300 ms reaches that light too.
+            var mark = _home.Mark();
             _device.SetLevel(Hall, 30, 4);
+            _device.SetLevel(Lounge, 30, 4);
             _home.WaitFor<LedEventArgs>(mark, e => e.ID == Hall && e.Level == 30);
+            _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.Level == 30);
             Assert.Equal(4, _home.Home.Devices[Hall].transition);
             _device.QueryDevice(Hall);
             _home.WaitFor<QueryEventArgs>(mark, q => q.id == Hall && q.level == 30);
+            Assert.Single(_home.Since<LedEventArgs>(on), e => e.ID == Hall && e.Level == 100);
 
             mark = _home.Mark();
             _device.SetLevel(Hall, 0, 4);
@@ -178,10 +195,14 @@ namespace Tests
             _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.Red == 10 && e.Green == 20 && e.Blue == 30);
             Assert.Equal(1, _home.Commands(log, Lounge));
 
-            // A channel left out keeps the light's last reported value.
+            // A channel left out keeps the light's last reported value; a channel for another
+            // light within the 100 ms goes to that light alone.
             mark = _home.Mark();
             _device.SetColor(Lounge, "red", 0, 99);
+            _device.SetColor(Hall, "blue", 0, 5);
             _home.WaitFor<RGBLedEventArgs>(mark, e => e.ID == Lounge && e.Red == 99 && e.Green == 20 && e.Blue == 30);
+            _home.WaitFor<LedEventArgs>(mark, e => e.ID == Hall);
+            Assert.Equal(new[] { 0, 0, 5 }, _home.Home.Devices[Hall].color);
 
             // A temperature command keeps the light's reported on state: off here.
             mark = _home.Mark();
@@ -216,7 +237,8 @@ namespace Tests
             _home.ClearToken();
             Start();
 
-            SendDatagram("224.3.156.191", "not a report");
+            // Longer than the report that follows, so that no byte of it may stay behind.
+            SendDatagram("224.3.156.191", "not a report " + new string('x', 200));
 
             var mark = _home.Mark();
             _home.Home.SetMotion(HallPir, false);

@@ -286,9 +286,9 @@ namespace JALDERA
             SendLocal(command);
         }
 
-        public void ExecuteLocalRGBLedCommand(string id, ushort? red, ushort? green, ushort? blue)
+        public void ExecuteLocalRGBLedCommand(string id, ushort? red, ushort? green, ushort? blue, ushort? transition)
         {
-            SendLocalRGB(id, new LedSettings { Mode = "rgb", Color = Color(id, red, green, blue) });
+            SendLocalRGB(id, new LedSettings { Mode = "rgb", Color = Color(id, red, green, blue), Transition = transition });
         }
 
         public void ExecuteLocalTempLedCommand(string id, ushort temperature)

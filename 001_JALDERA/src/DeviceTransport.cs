@@ -63,11 +63,12 @@ namespace JALDERA
 
         private void StateRxCallback(UDPServer serv, int length)
         {
-            var rxBuffer = serv.IncomingDataBuffer;
+            // The incoming buffer may hold bytes of an earlier, longer datagram past length, so
+            // subscribers get a copy of this datagram's bytes alone, with the sender as text.
+            var rxBuffer = new byte[length];
+            Array.Copy(serv.IncomingDataBuffer, rxBuffer, length);
             var addr = serv.IPAddressLastMessageReceivedFrom;
 
-            // Subscribers get the server's incoming buffer object itself, along with the sender
-            // address as text.
             LocalRx(new LocalRxEventArgs(rxBuffer, addr));
 
             //async = muliple responses are possible
@@ -145,7 +146,7 @@ namespace JALDERA
             if(_command == null)
             {
                 _log.Error("_command is not defined - check connection");
-                LocalReady(new LocalReadyEventArgs(true));
+                LocalReady(new LocalReadyEventArgs(false));
                 return false;
             }
             else

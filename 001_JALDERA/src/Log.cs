@@ -117,7 +117,7 @@ namespace JALDERA
 
             if (_console)
             {
-                CrestronConsole.PrintLine("{0} [NOTICE] {1}", GetTimestamp(), message);
+                CrestronConsole.PrintLine("{0} [TRACE] {1}", GetTimestamp(), message);
             }
 
         }

@@ -1,8 +1,8 @@
 /*
  * Keeps string values in Crestron secure storage under a name, stored as UTF-8 bytes. Each call
  * passes the key's own UTF-8 bytes as the pass argument, so the same key both names and unlocks an
- * entry. Fetch returns null for a missing entry, which callers can tell apart from a stored empty
- * string, and Delete uses that to skip missing keys.
+ * entry. Fetch returns null for a missing entry, or one that could not be read, which callers can
+ * tell apart from a stored empty string, and Delete uses that to skip missing keys.
  */
 using System.Text;
 using System.Text.Json;
@@ -49,6 +49,7 @@ namespace JALDERA
 			if (res != eCrestronSecureStorageStatus.SecureStorageOk)
 			{
 				_log.Error("Crestron Storage Err: {0}", res);
+				return null;
 			}
 			
 			return Encoding.UTF8.GetString(secData, 0, secData.Length);

@@ -2,6 +2,8 @@
  * Describes a synced device to the program: identity, name, poll rate, and colour-temperature and
  * transition limits.
  */
+using System.Linq;
+
 namespace JALDERA
 {
     public class SyncEventArgs
@@ -28,9 +30,9 @@ namespace JALDERA
         {
             ID = dev.id;
             Name = dev.name.name;
-            // Takes the first nickname, so a device with an empty nickname collection makes this
-            // constructor throw.
-            Nickname = dev.name.nicknames[0];
+            // Takes the first nickname; a device with none, as nicknames are optional, gets an
+            // empty one.
+            Nickname = dev.name.nicknames?.FirstOrDefault() ?? "";
             // The cast keeps only the low 16 bits, so a value above 65535 wraps; for example,
             // 70000 becomes 4464.
             PollRate = (ushort)pollRate;

@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using JALDERA;
 using Crestron.SimplSharp;
 using SimplSharpNewtonsoftJsonConvert = Crestron.SimplSharp.Newtonsoft.Json.JsonConvert;
@@ -78,7 +79,10 @@ namespace JALDERA
         /// </summary>
         private int _pollRate;
 
-        private ushort? _currentLevel;
+        /// <summary>
+        /// Last level requested for each device id; SetLevel drops a request equal to it.
+        /// </summary>
+        private readonly Dictionary<string, ushort> _currentLevels = new Dictionary<string, ushort>();
 
         /// <summary>
         /// Payload given to the level timer, so that UpdateLevel receives the id, level and
@@ -92,6 +96,7 @@ namespace JALDERA
         }
 
         private CTimer _colorTimer;
+        private string _colorDeviceId;
         /// <summary>
         /// Pending colour channel values waiting for the colour timer; null means the channel has
         /// not been set since the last send.
@@ -163,6 +168,10 @@ namespace JALDERA
                 _protocol.SyncUpdate -= OnSyncUpdate;
 
                 DeviceProtocol.QueryUpdate -= OnQueryUpdate;
+                DeviceProtocol.PirUpdate -= OnPirUpdate;
+                DeviceProtocol.LedUpdate -= OnLedUpdate;
+                DeviceProtocol.RGBLedUpdate -= OnRGBLedUpdate;
+                DeviceProtocol.TemperatureLedUpdate -= OnTemperatureLedUpdate;
             }
             catch (Exception e)
             {
@@ -183,7 +192,7 @@ namespace JALDERA
         public void SetPower(string id, ushort state, ushort transition)
         {
             _log.Notice("Setting Power for {0} to {1}", id, state);
-            _currentLevel = (ushort)(state == 1 ? 100 : 0);
+            _currentLevels[id] = (ushort)(state == 1 ? 100 : 0);
 
             if (_localControl)
             {
@@ -202,13 +211,13 @@ namespace JALDERA
         /// </summary>
         public void DimUp (string id, ushort transition){
             _log.Notice ("DIM_UP: id: {0}, transition: {1}", id, transition);
-            _currentLevel = null;
+            _currentLevels.Remove(id);
             _protocol.ExecuteLocalLedCommand(id, "up", transition);
         }
         
         public void DimDown (string id, ushort transition){
             _log.Notice ("DIM_DOWN: id: {0}, transition: {1}", id, transition);
-            _currentLevel = null;
+            _currentLevels.Remove(id);
             _protocol.ExecuteLocalLedCommand(id, "down", transition);
         }
         
@@ -221,14 +230,14 @@ namespace JALDERA
         }
 
         /// <summary>
-        /// Timer used by SetLevel; each call replaces it.
+        /// Timers used by SetLevel, one per device id; each call replaces its device's timer.
         /// </summary>
-        CTimer LevelTimer = null;
+        readonly Dictionary<string, CTimer> LevelTimers = new Dictionary<string, CTimer>();
         public void SetLevel(string id, ushort level, ushort transition)
         {
-            if (_currentLevel == level) return;
-            _log.Debug("Level changed from {0} to {1}", _currentLevel, level);
-            _currentLevel = level;
+            if (_currentLevels.TryGetValue(id, out var current) && current == level) return;
+            _log.Debug("Level changed from {0} to {1}", current, level);
+            _currentLevels[id] = level;
 
             levelData _values = new levelData
             {
@@ -237,22 +246,22 @@ namespace JALDERA
                 transition = transition
             };
 
-            if (LevelTimer == null)
+            if (!LevelTimers.TryGetValue(id, out var LevelTimer))
             {
                 _log.Warn("Level Timer is null, creeating new timer");
-                // On the first call there is no timer yet, so one is created to fire in 300 ms.
-                LevelTimer = new CTimer(UpdateLevel, _values, 300);
+                // On a device's first call there is no timer yet, so one is created to fire in 300 ms.
+                LevelTimers[id] = new CTimer(UpdateLevel, _values, 300);
                 return;
             }
 
-            // Each later call throws away the pending timer and starts a new 300 ms one, so only
-            // the last level of a burst is sent. For example, calls for 40, 45 and 50 made 100 ms
-            // apart send only 50, 300 ms after the last call.
+            // Each later call for the device throws away its pending timer and starts a new 300 ms
+            // one, so only the last level of a burst is sent. For example, calls for 40, 45 and 50
+            // made 100 ms apart send only 50, 300 ms after the last call.
             _log.Debug("Resetting level timer");
             LevelTimer.Stop();
             LevelTimer.Dispose();
 
-            LevelTimer = new CTimer(UpdateLevel, _values, 300);
+            LevelTimers[id] = new CTimer(UpdateLevel, _values, 300);
         }
 
         /// <summary>
@@ -303,8 +312,9 @@ namespace JALDERA
 
         /// <summary>
         /// Each call sets one colour channel, and the colour timer merges calls made within 100 ms
-        /// of each other into one RGB command.
+        /// of each other into one RGB command. It and the timer's UpdateColor run one at a time.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void SetColor(string deviceId, string color, ushort transition, ushort level)
         {
             // Stops a pending send while the channel is updated; it is started again below.
@@ -312,6 +322,8 @@ namespace JALDERA
             {
                 // Stop the timer
                 _colorTimer.Stop();
+                // A batch pending for another device goes out to it before this one starts.
+                if (_colorDeviceId != deviceId) UpdateColor(_colorDeviceId);
             }
 
             // Colour names are matched without regard to case. A name other than red, green or
@@ -341,6 +353,7 @@ namespace JALDERA
             {
                 _log.Debug("Creating new color timer");
                 _colorTimer = new CTimer(UpdateColor, deviceId, 100);
+                _colorDeviceId = deviceId;
                 return;
             }
 
@@ -350,17 +363,20 @@ namespace JALDERA
 
         /// <summary>
         /// Sends the channels set since the last send, with unset ones passed as null. It then
-        /// clears the channels and the timer, so the next SetColor starts a new batch.
+        /// clears the channels and the timer, so the next SetColor starts a new batch. A late
+        /// firing whose batch has already gone out, or was sent for another device, sends nothing.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void UpdateColor(object deviceId)
         {
+            if (_colorTimer == null || (string)deviceId != _colorDeviceId) return;
             _colorTimer.Stop();
 
             _log.Debug("UPADTE_COLOR: red: {0}, green: {1}, blue: {2}", _redLevel, _greenLevel, _blueLevel);
 
             if (_localControl)
             {
-                _protocol.ExecuteLocalRGBLedCommand((string)deviceId, _redLevel, _greenLevel, _blueLevel);
+                _protocol.ExecuteLocalRGBLedCommand((string)deviceId, _redLevel, _greenLevel, _blueLevel, _transition);
             }
             else
             {

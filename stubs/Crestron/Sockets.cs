@@ -32,7 +32,10 @@ namespace Crestron.SimplSharp.CrestronSockets
             new BlockingCollection<UDPServerReceiveDataEventHandler>();
         private Thread _receiver;
 
-        /// <summary>The bytes of the last datagram received.</summary>
+        /// <summary>
+        /// The server's one receive buffer: the last datagram is in its first
+        /// numberOfBytesReceived bytes, and bytes past them are left from earlier, longer ones.
+        /// </summary>
         public byte[] IncomingDataBuffer { get; private set; } = new byte[0];
 
         public string IPAddressLastMessageReceivedFrom { get; private set; } = "";
@@ -101,16 +104,13 @@ namespace Crestron.SimplSharp.CrestronSockets
 
         private void ReceiveLoop()
         {
-            var buffer = new byte[_bufferSize];
+            IncomingDataBuffer = new byte[_bufferSize];
             foreach (var callback in _pending.GetConsumingEnumerable())
             {
                 EndPoint from = new IPEndPoint(IPAddress.Any, 0);
                 int length;
-                try { length = _socket.ReceiveFrom(buffer, ref from); }
+                try { length = _socket.ReceiveFrom(IncomingDataBuffer, ref from); }
                 catch (SocketException e) { ErrorLog.Error("UDPServer: " + e.Message); return; }
-                var data = new byte[length];
-                Array.Copy(buffer, data, length);
-                IncomingDataBuffer = data;
                 IPAddressLastMessageReceivedFrom = ((IPEndPoint)from).Address.ToString();
                 try { callback(this, length); }
                 catch (Exception e) { ErrorLog.Exception("UDPServer receive callback", e); }

@@ -241,7 +241,7 @@ namespace Home
             {
                 device.id,
                 type = device.type,
-                name = new { device.name, nicknames = new[] { device.nickname } },
+                name = new { device.name, nicknames = device.nickname == null ? new string[0] : new[] { device.nickname } },
                 attributes = new { device.colorTemperatureRange, device.transitionRange }
             };
         }
@@ -293,7 +293,7 @@ namespace Home
 
         private void OnCommand(UDPServer server, int length)
         {
-            var text = Encoding.UTF8.GetString(server.IncomingDataBuffer);
+            var text = Encoding.UTF8.GetString(server.IncomingDataBuffer, 0, length);
             try
             {
                 var command = JObject.Parse(text);
