@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Crestron.SimplSharp;
-using Crestron.SimplSharp.Newtonsoft.Json;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace JALDERA

@@ -2,8 +2,6 @@
  * Describes a tracked device with its id, name, type and current state, and declares the local
  * ready and receive delegates.
  */
-using JALDERA;
-
 namespace JALDERA {
     public interface IDeviceState
     {

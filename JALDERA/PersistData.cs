@@ -5,7 +5,6 @@
  * tell apart from a stored empty string, and Delete uses that to skip missing keys.
  */
 using System.Text;
-using System.Text.Json;
 using Crestron.SimplSharp;
 
 namespace JALDERA

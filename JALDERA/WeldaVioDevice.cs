@@ -10,16 +10,10 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using JALDERA;
 using Crestron.SimplSharp;
-using SimplSharpNewtonsoftJsonConvert = Crestron.SimplSharp.Newtonsoft.Json.JsonConvert;
-using Crestron.SimplSharp.Newtonsoft.Json;
-using System.Text.Json;
 
 namespace JALDERA
 {
-    using JALDERA;
-
     public class WeldaVioDevice
     {
         /// <summary>

@@ -2,8 +2,6 @@
  * Holds a token response whose property names match the device-authorisation JSON keys, so it
  * deserialises without attributes. expires_in and interval are counts of seconds.
  */
-using Crestron.SimplSharp.Newtonsoft.Json;
-
 namespace JALDERA
 {
     public class WeldaVioToken

@@ -131,20 +131,3 @@ namespace Crestron.SimplSharp
         }
     }
 }
-
-namespace Crestron.SimplSharp.Newtonsoft.Json
-{
-    /// <summary>The SDK's copy of Newtonsoft.Json: hands on to the package.</summary>
-    public static class JsonConvert
-    {
-        public static string SerializeObject(object value)
-        {
-            return global::Newtonsoft.Json.JsonConvert.SerializeObject(value);
-        }
-
-        public static T DeserializeObject<T>(string value)
-        {
-            return global::Newtonsoft.Json.JsonConvert.DeserializeObject<T>(value);
-        }
-    }
-}
