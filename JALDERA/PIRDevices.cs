@@ -11,7 +11,6 @@ namespace JALDERA
         public string ID { get; set; }
         public string TimeStamp { get; set; }
         public ushort On { get; set; }
-        readonly DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         public PirEventArgs()
         {
@@ -22,12 +21,11 @@ namespace JALDERA
         {
             // The timestamp counts seconds since the Unix epoch; for example, 60 becomes
             // 1970-01-01 00:01:00 UTC.
-            var val = long.Parse(pir.timestamp.ToString());
-            var localTime = epoch.AddSeconds(val);
+            var utcTime = DateTime.UnixEpoch.AddSeconds(pir.timestamp);
 
             ID = pir.deviceId;
             // The time stays in UTC and is written in the current culture's default format.
-            TimeStamp = localTime.ToString();
+            TimeStamp = utcTime.ToString();
             On = (ushort)(pir.pir.on ? 1 : 0);
         }
 

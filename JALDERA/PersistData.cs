@@ -56,8 +56,6 @@ namespace JALDERA
 
 		public void Delete(string key)
 		{
-			var pass = Encoding.UTF8.GetBytes(key);
-
 			// Checking first makes deleting a missing key a silent no-op rather than a logged
 			// storage error.
 			if (Fetch(key) == null)

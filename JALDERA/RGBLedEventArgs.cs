@@ -7,9 +7,9 @@ namespace JALDERA
 {
     public class RGBLedEventArgs : EventArgs
     {
-        public string ID { get; set; } = default(string);
+        public string ID { get; set; }
 
-        public ushort On { get; set; } = default(ushort);
+        public ushort On { get; set; }
 
         public ushort Level { get; set; }
 

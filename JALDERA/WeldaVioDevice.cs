@@ -226,7 +226,7 @@ namespace JALDERA
         /// <summary>
         /// Timers used by SetLevel, one per device id; each call replaces its device's timer.
         /// </summary>
-        readonly Dictionary<string, CTimer> LevelTimers = new Dictionary<string, CTimer>();
+        private readonly Dictionary<string, CTimer> _levelTimers = new Dictionary<string, CTimer>();
         public void SetLevel(string id, ushort level, ushort transition)
         {
             if (_currentLevels.TryGetValue(id, out var current) && current == level) return;
@@ -240,11 +240,11 @@ namespace JALDERA
                 transition = transition
             };
 
-            if (!LevelTimers.TryGetValue(id, out var LevelTimer))
+            if (!_levelTimers.TryGetValue(id, out var levelTimer))
             {
                 _log.Warn("Level Timer is null, creeating new timer");
                 // On a device's first call there is no timer yet, so one is created to fire in 300 ms.
-                LevelTimers[id] = new CTimer(UpdateLevel, _values, 300);
+                _levelTimers[id] = new CTimer(UpdateLevel, _values, 300);
                 return;
             }
 
@@ -252,10 +252,10 @@ namespace JALDERA
             // one, so only the last level of a burst is sent. For example, calls for 40, 45 and 50
             // made 100 ms apart send only 50, 300 ms after the last call.
             _log.Debug("Resetting level timer");
-            LevelTimer.Stop();
-            LevelTimer.Dispose();
+            levelTimer.Stop();
+            levelTimer.Dispose();
 
-            LevelTimers[id] = new CTimer(UpdateLevel, _values, 300);
+            _levelTimers[id] = new CTimer(UpdateLevel, _values, 300);
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace JALDERA
                 {
                     if (_localControl)
                     {
-                        _protocol.ExecuteLocalLedCommand(_values.id, false, (ushort)0, _values.transition);
+                        _protocol.ExecuteLocalLedCommand(_values.id, false, 0, _values.transition);
                     }
                     else
                     {
@@ -290,7 +290,7 @@ namespace JALDERA
                 {
                     if (_localControl)
                     {
-                        _protocol.ExecuteLocalLedCommand(_values.id, (_values.level != 0), (string)null, _values.level, _values.transition);
+                        _protocol.ExecuteLocalLedCommand(_values.id, (_values.level != 0), null, _values.level, _values.transition);
                     }
                     else
                     {
@@ -312,7 +312,7 @@ namespace JALDERA
         public void SetColor(string deviceId, string color, ushort transition, ushort level)
         {
             // Stops a pending send while the channel is updated; it is started again below.
-            if (_colorTimer != null && _colorTimer != default(CTimer))
+            if (_colorTimer != null)
             {
                 // Stop the timer
                 _colorTimer.Stop();

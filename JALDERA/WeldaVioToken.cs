@@ -7,17 +7,17 @@ namespace JALDERA
     public class WeldaVioToken
     {
 
-        public string device_code { get; set; } = default(string);
+        public string device_code { get; set; }
 
-        public string user_code { get; set; } = default(string);
+        public string user_code { get; set; }
 
-        public string verification_uri { get; set; } = default(string);
+        public string verification_uri { get; set; }
 
-        public int expires_in { get; set; } = default(int);
+        public int expires_in { get; set; }
 
-        public int interval { get; set; } = default(int);
+        public int interval { get; set; }
 
-        public string verification_uri_complete { get; set; } = default(string);
+        public string verification_uri_complete { get; set; }
 
     }
 }

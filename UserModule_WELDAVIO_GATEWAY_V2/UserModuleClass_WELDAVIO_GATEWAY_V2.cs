@@ -228,18 +228,17 @@ namespace UserModule_WELDAVIO_GATEWAY_V2
         __context__.SourceCodeLine = 113;
         // Pending is held high until the next call, but success and failure are only pulsed with
         // Pulse(100, …), so they drop back low by themselves.
-        int authStatus = STATUS;
-        if ( Functions.TestForTrue ( authStatus == 1 ) )
+        if ( Functions.TestForTrue ( STATUS == 1 ) )
             {
             __context__.SourceCodeLine = 115;
             AUTHPENDING  .Value = (ushort) ( 1 ) ; 
             }
-        else if ( Functions.TestForTrue ( authStatus == 2 ) )
+        else if ( Functions.TestForTrue ( STATUS == 2 ) )
             {
             __context__.SourceCodeLine = 116;
             Functions.Pulse ( 100, AUTHSUCCESS ) ; 
             }
-        else if ( Functions.TestForTrue ( authStatus == 3 ) )
+        else if ( Functions.TestForTrue ( STATUS == 3 ) )
             {
             __context__.SourceCodeLine = 117;
             Functions.Pulse ( 100, AUTHFAILURE ) ; 
