@@ -1,6 +1,6 @@
 /*
- * One test a job (../shared/CONTEXT.md, G1 to P1), through the modules as example/ joins them:
- * typed inputs, the outputs the modules show, and the state the device in stubs/Home reaches.
+ * The modules at work, as example/ joins them: typed inputs, the outputs the modules show, and
+ * the state the device in stubs/Home reaches.
  */
 using System;
 using System.Linq;
@@ -14,14 +14,14 @@ using static Tests.HomeFixture;
 namespace Tests
 {
     [Collection("home")]
-    public class JobTests
+    public class ModuleTests
     {
         private const string CommandGroup = "224.3.156.190";
 
         private readonly HomeFixture _home;
         private readonly Host _program;
 
-        public JobTests(HomeFixture home)
+        public ModuleTests(HomeFixture home)
         {
             _home = home;
             _program = home.Program;
@@ -73,7 +73,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G1_EnableStartsTheLibraryAndAKeptSignInSyncs()
+        public void EnableStartsTheLibraryAndAKeptSignInSyncs()
         {
             var mark = Enable();
             Until("gateway", "ENABLED", "1");
@@ -86,7 +86,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G2_DisableClearsEnabledTheAuthOutputsAndLocalReady()
+        public void DisableClearsEnabledTheAuthOutputsAndLocalReady()
         {
             Enable();
             Until("gateway", "LOCALREADY", "1");
@@ -104,7 +104,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G3_SignInShowsTheCodeThenSuccessOrFailure()
+        public void SignInShowsTheCodeThenSuccessOrFailure()
         {
             Enable();
             var mark = _home.Mark();
@@ -131,7 +131,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L1_LoadMatchesItsDeviceShowsTheNicknameAndQueriesAtOnce()
+        public void LoadMatchesItsDeviceShowsTheNicknameAndQueriesAtOnce()
         {
             Enable();
             Until("hallwall", "NAME$", "Hall wall");
@@ -140,7 +140,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_LoadOnAndOffSwitchTheLight()
+        public void LoadOnAndOffSwitchTheLight()
         {
             Enable();
             Push("hall", "LOADON");
@@ -152,7 +152,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_LevelSetsTheLightAndZeroTurnsItOff()
+        public void LevelSetsTheLightAndZeroTurnsItOff()
         {
             Enable();
             Input("hall LEVEL 60");
@@ -170,7 +170,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_DimUpAndDownRampTheLight()
+        public void DimUpAndDownRampTheLight()
         {
             Enable();
             Push("hall", "LOADOFF");
@@ -184,7 +184,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L5_TransitionInsideTheLimitsIsUsedAndOutsideRefused()
+        public void TransitionInsideTheLimitsIsUsedAndOutsideRefused()
         {
             Enable();
             Input("hall TRANSITION 5");
@@ -197,7 +197,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L6_QueryAndThePollBringTheLightsState()
+        public void QueryAndThePollBringTheLightsState()
         {
             Enable();
             var hall = _home.Home.Devices[Hall];
@@ -216,7 +216,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_TheLightsOwnReportsUpdateTheFeedback()
+        public void TheLightsOwnReportsUpdateTheFeedback()
         {
             Enable();
             SendDatagram(CommandGroup, "{\"led\":{\"on\":true,\"intensity\":35},\"devicesList\":[{\"mac\":\"" + Hall + "\"}]}");
@@ -225,7 +225,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R1_ColourLightSwitchesSetsLevelsDimsAndQueries()
+        public void ColourLightSwitchesSetsLevelsDimsAndQueries()
         {
             Enable();
             var lounge = _home.Home.Devices[Lounge];
@@ -260,7 +260,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R2_RedGreenBlueGoAsOneCommandAndTheReportShowsTheColour()
+        public void RedGreenBlueGoAsOneCommandAndTheReportShowsTheColour()
         {
             Enable();
             var log = _home.Log().Length;
@@ -277,7 +277,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R3_ColourTemperatureInsideTheRangeIsSetAndOutsideRefused()
+        public void ColourTemperatureInsideTheRangeIsSetAndOutsideRefused()
         {
             Enable();
             Input("lounge COLOR_TEMPERATURE 3500");
@@ -294,7 +294,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P1_MotionDrivesPirActiveAndADetectionTheTimestamp()
+        public void MotionDrivesPirActiveAndADetectionTheTimestamp()
         {
             Enable();
             Until("motion", "NAME$", "Hall motion");
