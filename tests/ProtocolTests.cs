@@ -98,6 +98,7 @@ namespace Tests
             _home.KeepGrantedToken();
             var mark = _home.Mark();
             // Nicknames are optional: a device without one syncs with an empty nickname.
+            var nickname = _home.Home.Devices[Hall].nickname;
             _home.Home.Devices[Hall].nickname = null;
             try
             {
@@ -105,7 +106,7 @@ namespace Tests
             }
             finally
             {
-                _home.Home.Devices[Hall].nickname = "Hall ceiling";
+                _home.Home.Devices[Hall].nickname = nickname;
             }
             Assert.Equal("", _home.WaitFor<SyncEventArgs>(mark, s => s.ID == Hall).Nickname);
             Assert.Equal("Hall wall", _home.WaitFor<SyncEventArgs>(mark, s => s.ID == HallWall).Nickname);
